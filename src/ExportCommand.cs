@@ -103,7 +103,7 @@ namespace Selletec.ErpLink.FileExport
 			ServiceAgent.Current.ConfirmOrderImport(command);
 		}
 
-		private static int GetOrderId(CommandLineArguments arguments, Settings settings)
+		internal static int GetOrderId(CommandLineArguments arguments, Settings settings)
 		{
 			FilterSettings filter = arguments.Filter ?? settings.Filter;
 

@@ -1,0 +1,7 @@
+namespace Selletec.ErpLink.Contracts
+{
+	public class CommonSettings
+	{
+		public string FtpLogDirectory { get; set; }
+	}
+}

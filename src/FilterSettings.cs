@@ -1,0 +1,7 @@
+namespace Selletec.ErpLink.FileExport
+{
+	public class FilterSettings
+	{
+		public int? OrderId { get; set; }
+	}
+}

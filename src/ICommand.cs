@@ -1,0 +1,7 @@
+namespace Selletec.ErpLink.FileExport
+{
+	public interface ICommand
+	{
+		void Execute();
+	}
+}

@@ -1,0 +1,9 @@
+using System.Xml.Xsl;
+
+namespace Selletec.ErpLink.Xml
+{
+	public interface IExtensionProvider
+	{
+		void AddXsltExtensions(XsltArgumentList arguments);
+	}
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Configuration;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml.Linq;
+using System.Xml.XPath;
+
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Selletec.ErpLink.FileExport.Tests
+{
+	/// <summary>
+	/// Each test runs FileExport in an empty working folder against the stand-in, served at the
+	/// App.config address on a copy of its sample data.
+	/// </summary>
+	public class FileExportTests : IDisposable
+	{
+		private readonly string _data = NewFolder();
+		private readonly string _work = NewFolder();
+		private readonly StandIn _standIn;
+
+		public FileExportTests()
+		{
+			string sample = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Services/data");
+			foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(_data, Path.GetRelativePath(sample, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				System.IO.File.Copy(file, target);
+			}
+			_standIn = new StandIn(_data, ConfigurationManager.AppSettings["ServiceUrl"]);
+			_standIn.Start();
+		}
+
+		public void Dispose()
+		{
+			_standIn.Stop();
+		}
+
+		[Fact]
+		public void GetWritesOneOrderFileAnOrder()
+		{
+			var (code, output) = Run("", "get");
+
+			Assert.Equal(0, code);
+			Assert.Contains("Found 2 order(s).", output);
+			Assert.Contains("Bjørn", Read("Orders/1001.xml"));
+			Assert.Contains("<Id>1002</Id>", Read("Orders/1002.xml"));
+		}
+
+		[Fact]
+		public void GetWithMultipleOrdersPerFileWritesOneFileHoldingAll()
+		{
+			Run("<MultipleOrdersPerFile>true</MultipleOrdersPerFile>", "get");
+
+			string file = Assert.Single(Directory.GetFiles(Path.Combine(_work, "Orders")));
+			Assert.Matches(@"^\d{14}\.xml$", Path.GetFileName(file));
+			Assert.Equal(2, XDocument.Load(file).Root.Elements("Order").Count());
+		}
+
+		[Fact]
+		public void GetWithAnOrderGetsThatOrderAlone()
+		{
+			Run("", "get", "-order:1002");
+
+			Assert.Equal("1002.xml", Path.GetFileName(Assert.Single(Directory.GetFiles(Path.Combine(_work, "Orders")))));
+		}
+
+		[Fact]
+		public void GetGoesOnPastAFailedBatch()
+		{
+			System.IO.File.WriteAllText(Path.Combine(_data, "orders/1000.xml"), "<Order>");
+
+			var (code, output) = Run("", "get");
+
+			Assert.Equal(0, code);
+			Assert.Contains("Error: ", output);
+			Assert.Equal(2, Directory.GetFiles(Path.Combine(_work, "Orders")).Length);
+		}
+
+		[Fact]
+		public void ExportWritesTheOrderInEachTargetsEncodingAndConfirmsIt()
+		{
+			Run("", "get");
+			Directory.CreateDirectory(Path.Combine(_work, "Latin"));
+			Directory.CreateDirectory(Path.Combine(_work, "Utf"));
+
+			var (code, _) = Run("<Targets><Folder encoding=\"iso-8859-1\">" + _work + "/Latin/</Folder><Folder>" + _work + "/Utf/</Folder></Targets>",
+				"export", "-order:1001", "-confirm");
+
+			Assert.Equal(0, code);
+			string latin = System.IO.File.ReadAllText(Path.Combine(_work, "Latin/1001.xml"), Encoding.Latin1);
+			Assert.StartsWith("<?xml version=\"1.0\" encoding=\"iso-8859-1\"?>", latin);
+			Assert.Contains("Bjørn", latin);
+			Assert.Contains("encoding=\"utf-8\"?>", Read("Utf/1001.xml"));
+			Assert.Contains("Bjørn", Read("Utf/1001.xml"));
+			Assert.Contains("Found 1 order(s).", Run("", "get").Output);
+		}
+
+		[Fact]
+		public void ExportOfAnOrderWithNoFileDoesNothing()
+		{
+			Assert.Equal(0, Run(FolderTarget(), "export", "-order:1002", "-confirm").Code);
+
+			Assert.Empty(Directory.GetFiles(Path.Combine(_work, "Out")));
+			Assert.False(Directory.Exists(Path.Combine(_data, "confirmed")));
+		}
+
+		[Fact]
+		public void ConfirmRecordsTheExternalNumberAndTheSettings()
+		{
+			const string settings = "<UpdateOrderStatus>true</UpdateOrderStatus><ExportJobId>7</ExportJobId>";
+
+			Assert.Equal(0, Run(settings, "confirm", "-order:1002", "-confirm", "-number:ABC").Code);
+			JObject confirmation = Confirmation(1002);
+			Assert.Equal("ABC", (string)confirmation["ExternalOrderCode"]);
+			Assert.True((bool)confirmation["UpdateOrderStatus"]);
+			Assert.Equal(7, (int)confirmation["ExportJobId"]);
+
+			Run(settings, "confirm", "-order:1002", "-confirm");
+			Assert.Equal("Exported " + DateTime.Today.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture), (string)Confirmation(1002)["ExternalOrderCode"]);
+		}
+
+		[Theory]
+		[InlineData("Order confirmation is disabled.", "confirm", "-order:1002")]
+		[InlineData("Order is not specified.", "confirm", "-confirm")]
+		public void ConfirmErrorsArePrinted(string message, params string[] args)
+		{
+			var (code, output) = Run("", args);
+
+			Assert.Equal(1, code);
+			Assert.Contains("Error: " + message, output);
+		}
+
+		[Fact]
+		public void FileSetSplitsAFilesDocumentAndKeepsAnyOtherWhole()
+		{
+			var files = new FileSet(XDocument.Parse("<Files><File name=\"a.txt\">A</File><File name=\"b.txt\">B</File></Files>"), "batch").Files;
+			Assert.Equal(new[] { "a.txt", "b.txt" }, files.Select(f => f.Name));
+			Assert.Equal("B", files[1].GetContent(Encoding.UTF8));
+
+			File whole = Assert.Single(new FileSet(XDocument.Parse("<Orders><Order /></Orders>"), "batch").Files);
+			Assert.Equal("batch.xml", whole.Name);
+			Assert.StartsWith("<?xml version=\"1.0\" encoding=\"iso-8859-1\"?>", whole.GetContent(Encoding.Latin1));
+		}
+
+		private (int Code, string Output) Run(string settings, params string[] args)
+		{
+			System.IO.File.WriteAllText(Path.Combine(_work, "Settings.xml"), "<Settings><Email>shop@example.com</Email>" + settings + "</Settings>");
+			var output = new StringWriter();
+			Console.SetOut(output);
+			int code = Program.Main(args.Append("-folder:" + _work).ToArray());
+			return (code, output.ToString());
+		}
+
+		private string FolderTarget()
+		{
+			Directory.CreateDirectory(Path.Combine(_work, "Out"));
+			return "<Targets><Folder>" + _work + "/Out/</Folder></Targets>";
+		}
+
+		private string Read(string path)
+		{
+			return System.IO.File.ReadAllText(Path.Combine(_work, path));
+		}
+
+		private JObject Confirmation(int orderId)
+		{
+			return JObject.Parse(System.IO.File.ReadAllText(Path.Combine(_data, "confirmed", orderId + ".json")));
+		}
+
+		private static string NewFolder()
+		{
+			return Directory.CreateTempSubdirectory("fileexport").FullName;
+		}
+	}
+}
