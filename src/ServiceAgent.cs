@@ -58,9 +58,9 @@ namespace Selletec.ErpLink.FileExport
 		private string Post(string method, object request)
 		{
 			var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
-			HttpResponseMessage response = _client.PostAsync(_serviceUrl + method, content).Result;
+			HttpResponseMessage response = _client.PostAsync(_serviceUrl + method, content).GetAwaiter().GetResult();
 			response.EnsureSuccessStatusCode();
-			return response.Content.ReadAsStringAsync().Result;
+			return response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
 		}
 	}
 }

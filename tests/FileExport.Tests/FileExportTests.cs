@@ -112,6 +112,56 @@ namespace Selletec.ErpLink.FileExport.Tests
 		}
 
 		[Fact]
+		public void ExportSendsTheOrderToFtpAndSftpAndLogsEachSession()
+		{
+			string logs = NewFolder();
+			for (int day = 1; day <= 16; day++)
+			{
+				Directory.CreateDirectory(Path.Combine(logs, "2000-01-" + day.ToString("00")));
+			}
+			System.IO.File.WriteAllText(Path.Combine(_data, "CommonSettings.json"), "{ \"FtpLogDirectory\": \"" + logs + "\" }");
+			Run("", "get", "-order:1001");
+
+			var (code, _) = Run("<Targets>" + FtpTarget("Ftp", "localhost:2121", "secret", "iso-8859-1") + FtpTarget("Sftp", "localhost:2222", "secret") + "</Targets>",
+				"export", "-order:1001");
+
+			Assert.Equal(0, code);
+			Assert.Contains("Bjørn", System.IO.File.ReadAllText(Environment.GetEnvironmentVariable("FTP_ROOT") + "/out/1001.xml", Encoding.Latin1));
+			Assert.Contains("Bjørn", System.IO.File.ReadAllText(Environment.GetEnvironmentVariable("SFTP_ROOT") + "/out/1001.xml"));
+			Assert.False(Directory.Exists(Path.Combine(logs, "2000-01-01")));
+			Assert.True(Directory.Exists(Path.Combine(logs, "2000-01-02")));
+			string[] sessions = Directory.GetFiles(Path.Combine(logs, DateTime.Now.ToString("yyyy-MM-dd"), "shop@example.com"));
+			Assert.Equal(2, sessions.Length);
+			Assert.All(sessions, s => Assert.Matches(@"^\d{6}-\d{3}\.txt$", Path.GetFileName(s)));
+			Assert.Contains("PutFile out/1001.xml", System.IO.File.ReadAllText(sessions[0]));
+		}
+
+		[Fact]
+		public void ExportWithAWrongPasswordFailsAndLeavesTheOrderUnconfirmed()
+		{
+			Run("", "get", "-order:1001");
+
+			var (code, output) = Run("<Targets>" + FtpTarget("Ftp", "localhost:2121", "wrong") + "</Targets>", "export", "-order:1001", "-confirm");
+
+			Assert.Equal(1, code);
+			Assert.Contains("Error: ", output);
+			Assert.False(Directory.Exists(Path.Combine(_data, "confirmed")));
+		}
+
+		[Theory]
+		[InlineData("", "localhost:2121", "logDirectory")]
+		[InlineData("shop@example.com", "", "Host")]
+		public void AnFtpTargetRefusesAnEmptyEmailOrHost(string email, string host, string message)
+		{
+			Run("", "get", "-order:1001");
+
+			var (code, output) = Run("<Email>" + email + "</Email><Targets>" + FtpTarget("Ftp", host, "secret") + "</Targets>", "export", "-order:1001");
+
+			Assert.Equal(1, code);
+			Assert.Contains(message, output);
+		}
+
+		[Fact]
 		public void ConfirmRecordsTheExternalNumberAndTheSettings()
 		{
 			const string settings = "<UpdateOrderStatus>true</UpdateOrderStatus><ExportJobId>7</ExportJobId>";
@@ -151,7 +201,7 @@ namespace Selletec.ErpLink.FileExport.Tests
 
 		private (int Code, string Output) Run(string settings, params string[] args)
 		{
-			System.IO.File.WriteAllText(Path.Combine(_work, "Settings.xml"), "<Settings><Email>shop@example.com</Email>" + settings + "</Settings>");
+			System.IO.File.WriteAllText(Path.Combine(_work, "Settings.xml"), "<Settings>" + settings + "<Email>shop@example.com</Email></Settings>");
 			var output = new StringWriter();
 			Console.SetOut(output);
 			int code = Program.Main(args.Append("-folder:" + _work).ToArray());
@@ -162,6 +212,11 @@ namespace Selletec.ErpLink.FileExport.Tests
 		{
 			Directory.CreateDirectory(Path.Combine(_work, "Out"));
 			return "<Targets><Folder>" + _work + "/Out/</Folder></Targets>";
+		}
+
+		private static string FtpTarget(string element, string host, string password, string encoding = "utf-8")
+		{
+			return $"<{element} encoding=\"{encoding}\"><Host>{host}</Host><Username>fileexport</Username><Password>{password}</Password><TargetFolder>out</TargetFolder></{element}>";
 		}
 
 		private string Read(string path)
