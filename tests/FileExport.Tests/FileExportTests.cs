@@ -199,6 +199,54 @@ namespace Selletec.ErpLink.FileExport.Tests
 			Assert.StartsWith("<?xml version=\"1.0\" encoding=\"iso-8859-1\"?>", whole.GetContent(Encoding.Latin1));
 		}
 
+		[Fact]
+		public void TransformMakesTheImportFileThatExportSends()
+		{
+			Run("", "get", "-order:1001");
+
+			Assert.Equal(0, Run("", "transform", "-order:1001", "-xslt:fixed-width.xslt").Code);
+			Assert.Equal(0, Run(FolderTarget(), "export", "-order:1001", "-xslt:fixed-width.xslt").Code);
+
+			Assert.Equal("1   50001     20240107 01 7 A-100     2   \n", Read("Out/1001.txt"));
+			Assert.Equal("50001", (string)JObject.Parse(System.IO.File.ReadAllText(Path.Combine(_data, "imports/1001.json")))["clientOrderId"]);
+		}
+
+		[Fact]
+		public void TransformWithAnUnknownStylesheetWritesNothingAndExportSendsTheOrder()
+		{
+			Run("", "get", "-order:1001");
+
+			var (code, output) = Run("", "transform", "-order:1001", "-xslt:missing.xslt");
+			Run(FolderTarget(), "export", "-order:1001", "-xslt:missing.xslt");
+
+			Assert.Equal(1, code);
+			Assert.Contains("Error: Transform is not found.", output);
+			Assert.False(Directory.Exists(Path.Combine(_work, "Import")));
+			Assert.Contains("<Id>1001</Id>", Read("Out/1001.xml"));
+		}
+
+		[Fact]
+		public void CommonExtensionFormatsPadsSplitsAndCounts()
+		{
+			var common = new CommonExtension();
+
+			Assert.Equal("01 7|02 1", common.FormatDate("2024-01-07", "{WW} {D}") + "|" + common.FormatDate("2024-01-08", "{WW} {D}"));
+			Assert.Equal("ab  |    |abc", common.PadRight("ab", 4) + "|" + common.PadRight(" ", 4) + "|" + common.PadRight("abcdef", 3, false));
+			Assert.Throws<InvalidOperationException>(() => common.PadRight("abcdef", 3));
+			Assert.Equal(new[] { "AB", "CD", "E" }, common.Split("ABCDE", 2).Cast<XPathNavigator>().Select(n => n.Value));
+			Assert.Equal(new[] { 1, 2, 3, 1 }, new[] { common.GetIncreasedIndex(), common.GetIncreasedIndex(), common.GetIndex(), common.ClearIndex() });
+		}
+
+		[Fact]
+		public void VismaBusinessExtensionGivesEmptyForAMissingOrderOrAWrongPasswordAndSavesNoEmptyId()
+		{
+			var erp = new VismaBusinessExtension();
+
+			Assert.Equal("", erp.FetchOrderNumber("1002", "OrderNumbers", "erp", "secret", "1", "0"));
+			Assert.Equal("", erp.FetchOrderNumber("1001", "OrderNumbers", "erp", "wrong", "1", "0"));
+			Assert.False(erp.SaveOrderNumber(1001, ""));
+		}
+
 		private (int Code, string Output) Run(string settings, params string[] args)
 		{
 			System.IO.File.WriteAllText(Path.Combine(_work, "Settings.xml"), "<Settings>" + settings + "<Email>shop@example.com</Email></Settings>");
