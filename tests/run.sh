@@ -6,6 +6,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 if [ ! -x /usr/sbin/sshd ] || ! /usr/bin/python3 -c 'import pyftpdlib' 2>/dev/null; then
+	export DEBIAN_FRONTEND=noninteractive
 	apt-get update -q && apt-get install -yq python3-pyftpdlib openssh-server
 fi
 root=$(mktemp -d)
