@@ -49,10 +49,12 @@ namespace Selletec.ErpLink.FileExport
 				_log.Debug(!string.IsNullOrEmpty(ordNo)
 					? "VismaBusiness.FetchOrderNumber(CsOrdNo=" + orderId + ") = " + ordNo
 					: "VismaBusiness.FetchOrderNumber(CsOrdNo=" + orderId + ") response:\n " + response);
+				client.Close();
 				return ordNo ?? string.Empty;
 			}
 			catch (Exception e)
 			{
+				client.Abort();
 				_log.Warn("VismaBusiness.GetOrderNumber(CsOrdNo=" + orderId + ")", e);
 				return string.Empty;
 			}
