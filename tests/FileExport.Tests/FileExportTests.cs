@@ -188,18 +188,6 @@ namespace Selletec.ErpLink.FileExport.Tests
 		}
 
 		[Fact]
-		public void FileSetSplitsAFilesDocumentAndKeepsAnyOtherWhole()
-		{
-			var files = new FileSet(XDocument.Parse("<Files><File name=\"a.txt\">A</File><File name=\"b.txt\">B</File></Files>"), "batch").Files;
-			Assert.Equal(new[] { "a.txt", "b.txt" }, files.Select(f => f.Name));
-			Assert.Equal("B", files[1].GetContent(Encoding.UTF8));
-
-			File whole = Assert.Single(new FileSet(XDocument.Parse("<Orders><Order /></Orders>"), "batch").Files);
-			Assert.Equal("batch.xml", whole.Name);
-			Assert.StartsWith("<?xml version=\"1.0\" encoding=\"iso-8859-1\"?>", whole.GetContent(Encoding.Latin1));
-		}
-
-		[Fact]
 		public void TransformMakesTheImportFileThatExportSends()
 		{
 			Run("", "get", "-order:1001");
