@@ -73,20 +73,20 @@ namespace Selletec.ErpLink.FileExport
 		public XPathNodeIterator Split(string value, int tokenSize)
 		{
 			var doc = new XmlDocument();
-			var nav = doc.CreateElement("root");
+			var root = doc.CreateElement("root");
 			doc.AppendChild(doc.CreateElement("root"));
 
-			using (var writer = nav.CreateNavigator().AppendChild())
+			using (var writer = root.CreateNavigator().AppendChild())
 			{
 				// Cuts the string into pieces of tokenSize characters; the last piece may be
 				// shorter. "ABCDE" with size 2 gives AB, CD, E.
-				for (int count = 0; count < value.Length; count += tokenSize)
+				for (int start = 0; start < value.Length; start += tokenSize)
 				{
-					writer.WriteElementString("item", value.Substring(count, Math.Min(tokenSize, value.Length - count)));
+					writer.WriteElementString("item", value.Substring(start, Math.Min(tokenSize, value.Length - start)));
 				}
 			}
 
-			return nav.CreateNavigator().Select("item");
+			return root.CreateNavigator().Select("item");
 		}
 	}
 }

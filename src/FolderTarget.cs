@@ -22,8 +22,8 @@ namespace Selletec.ErpLink.FileExport
 		private string GetPath(File file)
 		{
 			// A backslash is added only when the folder does not already end in a separator.
-			bool backslash = Folder.EndsWith("/") || Folder.EndsWith("\\");
-			return Folder + (backslash ? "" : "\\") + file.Name;
+			bool endsWithSeparator = Folder.EndsWith("/") || Folder.EndsWith("\\");
+			return Folder + (endsWithSeparator ? "" : "\\") + file.Name;
 		}
 	}
 }
