@@ -11,7 +11,7 @@ namespace Selletec.ErpLink.FileExport
 	/// </summary>
 	public class CommonExtension
 	{
-		private int _index = 1;
+		private int _index = INDEX_DEFAULT_VALUE;
 		private const int INDEX_DEFAULT_VALUE = 1;
 
 		public int GetIndex()

@@ -86,15 +86,21 @@ namespace Selletec.ErpLink.FileExport
 			// 21 for FTP. A port that is not a number throws FormatException.
 			string[] serverParts = Server.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
 			string serverAddress = serverParts[0];
-			int? port = serverParts.Length > 1 ? int.Parse(serverParts[1]) : (int?)null;
-			var sftp = this._client as Sftp;
-			if (sftp != null) {
+			int? port = serverParts.Length > 1 ? int.Parse(serverParts[1]) : null;
+			var sftp = _client as Sftp;
+			if (sftp != null)
+			{
 				sftp.Connect(serverAddress, port ?? 22);
-			}	else {
-				var ftp = this._client as Ftp;
-				if (ftp != null) {
+			}
+			else
+			{
+				var ftp = _client as Ftp;
+				if (ftp != null)
+				{
 					ftp.Connect(serverAddress, port ?? 21);
-				}	else  {
+				}
+				else
+				{
 					throw new NotSupportedException("Unknown type of FTP client.");
 				}
 			}
@@ -120,7 +126,7 @@ namespace Selletec.ErpLink.FileExport
 		private IFtp CreateClient(bool sftp)
 		{
 			return sftp
-				? (IFtp)new Sftp()
+				? new Sftp()
 				: new Ftp();
 		}
 
