@@ -55,7 +55,7 @@ namespace Selletec.ErpLink.FileExport
 			catch (Exception e)
 			{
 				client.Abort();
-				_log.Warn("VismaBusiness.GetOrderNumber(CsOrdNo=" + orderId + ")", e);
+				_log.Warn("VismaBusiness.FetchOrderNumber(CsOrdNo=" + orderId + ")", e);
 				return string.Empty;
 			}
 		}
